@@ -336,7 +336,7 @@ namespace RespondDll
             //Hid有线
             if (type == ResponderType.SW_HID)
             {
-                sWHid = new SWApi(SWApi.DeviceType.HID, SWApi.DataType.Asc2);
+                sWHid = new SWApi(SWApi.DeviceType.sw_usb, SWApi.DataType.抢答器数据);
 
                 sWHid.KeyEvent = ((string str) =>
                 {
@@ -598,11 +598,11 @@ namespace RespondDll
             // untouched.
             if (timer.Enabled)
             {
-                return SWApi.BaseState.正在倒计时;
+                return SWApi.BaseState.正在抢答中;
             }
 
             IniRespond(resetfangui);
-            SWApi.BaseState openStatus = SWApi.BaseState.NotInitialized;
+            SWApi.BaseState openStatus = SWApi.BaseState.状态未知;
             if (respondertype == ResponderType.HID)
             {
                 usbRace.send("取消倒计时");
@@ -629,7 +629,7 @@ namespace RespondDll
                         {
                             serialPort?.Open();
                         }
-                        openStatus = SWApi.BaseState.DevicePortOpenSuccess;
+                        openStatus = SWApi.BaseState.有线抢答器打开端口成功;
                     }
                     catch (Exception ex)
                     {
@@ -639,7 +639,7 @@ namespace RespondDll
                         LogHelper.AppendLog(ex.Message);
                         // One failing port sets the status to fail, but a later port that opens
                         // will overwrite it with success; the status reflects the last port tried.
-                        openStatus = SWApi.BaseState.DevicePortOpenFail;
+                        openStatus = SWApi.BaseState.有线抢答器打开端口时失败;
                     }
                 }
             }
@@ -656,7 +656,7 @@ namespace RespondDll
                         comPort?.Open();
                     }
                     // 串口打开成功
-                    openStatus = SWApi.BaseState.DeviceSocketOpenSuccess;
+                    openStatus = SWApi.BaseState.新款抢答器接收器打开端口成功;
                 }
                 catch (Exception ex)
                 {
@@ -664,14 +664,14 @@ namespace RespondDll
                     comPort.Dispose();
                     // 串口打开失败
                     LogHelper.AppendLog(ex.Message);
-                    openStatus = SWApi.BaseState.DeviceSocketOpenFail;
+                    openStatus = SWApi.BaseState.新款抢答器接收器打开端口失败;
                 }
             }
             if (respondertype == ResponderType.SW_HID)
             {
                 if (sWHid == null)
                 {
-                    sWHid = new SWApi(SWApi.DeviceType.HID, SWApi.DataType.Asc2);
+                    sWHid = new SWApi(SWApi.DeviceType.sw_usb, SWApi.DataType.抢答器数据);
 
                     sWHid.KeyEvent = ((string str) =>
                     {

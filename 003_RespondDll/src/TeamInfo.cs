@@ -42,4 +42,26 @@ namespace RespondDll
     
     }
 
+    /// <summary>
+    /// The receiver that a round listens to.
+    /// </summary>
+    public enum ResponderType
+    {
+        有线,
+        无线,
+        HID,
+        SW_HID
+    }
+
+    /// <summary>
+    /// How a round runs; 抢答模式 in 系统设置 holds its number.
+    /// </summary>
+    public enum RespondType
+    {
+        普通 = 0,
+        犯规无语音 = 1,
+        犯规有语音 = 2,
+        雷达 = 3
+    }
+
 }
