@@ -14,6 +14,8 @@ namespace HidApiClass
 
         public KeyDelegate KeyEvent;
 
+        public static SWHidApi.CallbackDelegate call_delegatehid;
+
         /// <summary>
         /// msg 1 means disconnect, and msg 2 carries a key-data JSON packet. Other codes are
         /// ignored.
@@ -71,9 +73,10 @@ namespace HidApiClass
             SWHidApi.SWHid_DelDevCacheCount();
             bool InitSuccess = SWHidApi.SWHid_InitCallBack();
             SWHidApi.SWHid_StartRecvThread();
-            // The delegate is created inline, so nothing here keeps it referenced while native
-            // code holds it.
-            SWHidApi.SWHid_SetCallbackAddrWithJsonNoSort(new SWHidApi.CallbackDelegate(GetData));
+            // The delegate is kept in a static field, so it stays referenced while native code
+            // holds it.
+            call_delegatehid = new SWHidApi.CallbackDelegate(GetData);
+            SWHidApi.SWHid_SetCallbackAddrWithJsonNoSort(call_delegatehid);
             if (InitSuccess)
             {
                 return "接收器初始化成功";

@@ -64,6 +64,8 @@ public class ReceiverTests
         var hid = new SWHid();
         hid.KeyEvent = (id, key) => { lock (keys) keys.Add(id + key); };
         Assert.Equal("接收器初始化成功", hid.OpenDevice());
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
         Assert.True(WaitFor(() => keys.Count == 1));
         Assert.Equal("16C", keys[0]);
         hid.SWHid_ReleaseCloseDevice();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using HidApiClass;
 using Xunit;
@@ -33,5 +34,6 @@ public class SunVoteTests
 
         Assert.Equal(new[] { "connect 1", "param 2 12", "log VoteStart 10", "key 3 00A1B2 B", "key 7 00A1B9 D", "log VoteStop 1", "log License refused 1", "log Disconnect 1", "connect 1" }, events);
         Assert.Equal(0, sdk.CheckBaseConnectionA());
+        GC.KeepAlive(connected); GC.KeepAlive(param); GC.KeepAlive(key); GC.KeepAlive(log);
     }
 }
