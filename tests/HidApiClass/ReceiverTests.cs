@@ -5,17 +5,23 @@ using static Receivers;
 
 public class ReceiverTests
 {
+    /// <summary>Opens the receiver and returns the first answer, as ID and Key.</summary>
+    static string FirstAnswer(SWApi.DeviceType type)
+    {
+        var answers = new List<string>();
+        var api = new SWApi(type, SWApi.DataType.答题器数据);
+        api.AnswerEvent = (id, key) => { lock (answers) answers.Add(id + key); };
+        Assert.Equal(SWApi.BaseState.接收器初始化成功, api.OpenDevice());
+        Assert.True(WaitFor(() => answers.Count == 1));
+        api.SWHid_ReleaseCloseDevice();
+        return answers[0];
+    }
+
     [Fact]
     public void UsbAnswerKeypadsDeliverIdAndKey()
     {
         Feed("SWHID_MESSAGES", "100 2 0 " + Answer("1A", "B"));
-        var answers = new List<string>();
-        var api = new SWApi(SWApi.DeviceType.sw_usb, SWApi.DataType.答题器数据);
-        api.AnswerEvent = (id, key) => { lock (answers) answers.Add(id + key); };
-        Assert.Equal(SWApi.BaseState.接收器初始化成功, api.OpenDevice());
-        Assert.True(WaitFor(() => answers.Count == 1));
-        Assert.Equal("26B", answers[0]);
-        api.SWHid_ReleaseCloseDevice();
+        Assert.Equal("26B", FirstAnswer(SWApi.DeviceType.sw_usb));
     }
 
     [Fact]
@@ -35,13 +41,7 @@ public class ReceiverTests
     {
         Feed("SWNET_MESSAGES", "100 2 0 " + Answer("0F", "A"));
         Feed("SWHID_MESSAGES");
-        var answers = new List<string>();
-        var api = new SWApi(SWApi.DeviceType.sw_tcp, SWApi.DataType.答题器数据);
-        api.AnswerEvent = (id, key) => { lock (answers) answers.Add(id + key); };
-        Assert.Equal(SWApi.BaseState.接收器初始化成功, api.OpenDevice());
-        Assert.True(WaitFor(() => answers.Count == 1));
-        Assert.Equal("15A", answers[0]);
-        api.SWHid_ReleaseCloseDevice();
+        Assert.Equal("15A", FirstAnswer(SWApi.DeviceType.sw_tcp));
     }
 
     [Fact]

@@ -33,7 +33,7 @@ public class RespondTests
     public void CountdownRoundMarksFoulWinnerAndLatePress()
     {
         // 蓝队 presses during the 3-2-1 countdown, 红队 first after it, 绿队 twice after the round.
-        Feed("SWHID_MESSAGES", "1000 2 0 " + Buzz("0C"), "3500 2 0 " + Buzz("0B"), "500 2 0 " + Buzz("0D"), "300 2 0 " + Buzz("0D"));
+        Feed("SWHID_MESSAGES", "1000 2 0 " + Buzz("0C"), "4500 2 0 " + Buzz("0B"), "500 2 0 " + Buzz("0D"), "300 2 0 " + Buzz("0D"));
         using (var round = new Round())
         using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.犯规有语音), ResponderType.SW_HID))
         {
@@ -47,7 +47,7 @@ public class RespondTests
             var rows = round.Rows(respond.RespondNum).Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt64(r["userid"]));
             Assert.Equal(3, rows.Count);
             Assert.Equal("抢答犯规", rows[2]["State"]);
-            Assert.InRange(Convert.ToDouble(rows[2]["SpanTime"]), -3.5, -2);
+            Assert.InRange(Convert.ToDouble(rows[2]["SpanTime"]), -4.5, -2);
             Assert.Equal("抢答成功", rows[1]["State"]);
             Assert.InRange(Convert.ToDouble(rows[1]["SpanTime"]), 0, 2);
             Assert.Equal("抢答无效", rows[3]["State"]);

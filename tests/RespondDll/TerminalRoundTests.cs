@@ -12,8 +12,8 @@ public class TerminalRoundTests
     {
         using (var device = new RaceDevice())
         using (var round = new Round("[终端抢答器]\n设备=" + device.DevicePath + "\n"))
+        using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.犯规无语音), ResponderType.HID))
         {
-            var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.犯规无语音), ResponderType.HID);
             respond.StartRespond("第三题");
             Assert.True(WaitFor(() => device.Commands.Count == 4));
             Assert.Equal(new[] { "取消倒计时", "全复位", "抢答倒计时设定为单组", "抢答允许" }, device.Commands);
@@ -37,8 +37,8 @@ public class TerminalRoundTests
     {
         using (var device = new RaceDevice())
         using (var round = new Round("[终端抢答器]\n设备=" + device.DevicePath + "\n"))
+        using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.雷达), ResponderType.HID))
         {
-            var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.雷达), ResponderType.HID);
             respond.StartRespond("第四题");
             Assert.True(WaitFor(() => device.Commands.Contains("雷达模式开启")));
             device.Report(HIDInterfaceRace.Green, 1, 25000);
