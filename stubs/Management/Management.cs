@@ -18,7 +18,6 @@ namespace System.Management
 
     public class PropertyData
     {
-        public string Name { get; internal set; }
         public object Value { get; internal set; }
     }
 
@@ -65,7 +64,7 @@ namespace System.Management
                 {
                     string name = line.Substring(0, equals).Trim(), text = line.Substring(equals + 1).Trim();
                     object value = bool.TryParse(text, out bool flag) ? (object)flag : text;
-                    all[all.Count - 1].Properties.items[name] = new PropertyData { Name = name, Value = value };
+                    all[all.Count - 1].Properties.items[name] = new PropertyData { Value = value };
                 }
             }
             return all;
@@ -130,18 +129,17 @@ namespace System.Management
     public class SelectQuery : ObjectQuery
     {
         public string ClassName { get; set; }
-        public string Condition { get; set; }
         public string[] SelectedProperties { get; set; }
 
+        /// <summary>The condition is not applied: the program gives none.</summary>
         public SelectQuery(string className, string condition, string[] selectedProperties)
         {
             ClassName = className;
-            Condition = condition;
             SelectedProperties = selectedProperties;
         }
     }
 
-    public class ManagementObjectSearcher : IDisposable
+    public class ManagementObjectSearcher
     {
         public ObjectQuery Query { get; set; }
 
@@ -163,8 +161,6 @@ namespace System.Management
             string[] selected = match.Groups[1].Value.Trim() == "*" ? null : match.Groups[1].Value.Split(',').Select(p => p.Trim()).ToArray();
             return ManagementBaseObject.Instances(match.Groups[2].Value, selected);
         }
-
-        public void Dispose() { }
     }
 
     public class ManagementObjectCollection : IEnumerable, IDisposable
@@ -184,7 +180,7 @@ namespace System.Management
 
         public void Dispose() { }
 
-        public class ManagementObjectEnumerator : IEnumerator, IDisposable
+        public class ManagementObjectEnumerator : IEnumerator
         {
             readonly List<ManagementObject> items;
             int index = -1;
@@ -198,7 +194,6 @@ namespace System.Management
             object IEnumerator.Current => Current;
             public bool MoveNext() => ++index < items.Count;
             public void Reset() => index = -1;
-            public void Dispose() { }
         }
     }
 }
