@@ -44,7 +44,7 @@ namespace DataClass.PlayMp3
 
         public void Open()
         {
-            Closed();
+            Dispose();
             player = null;
             if (index >= list.Count)
             {
