@@ -237,7 +237,7 @@ namespace HidApiClass
                         return BaseState.信号接收器打开失败;
                     }
                     Thread.Sleep(100);
-                    SWHidApi.SWHid_StartRead();
+                    SWNetApi.SWNet_StartRead();
                     Thread.Sleep(100);
                     SWNetApi.SWNet_ReleaseCallBack();
                     SWNetApi.SWNet_DelDevCacheCount();

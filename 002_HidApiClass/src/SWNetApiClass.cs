@@ -66,15 +66,16 @@ namespace HidApiClass
             }
             // Short pauses around the read start give the device time to settle between commands.
             System.Threading.Thread.Sleep(100);
-            SWHidApi.SWHid_StartRead();
+            SWNetApi.SWNet_StartRead();
             System.Threading.Thread.Sleep(100);
             // Any callback and cached buzz-ins from an earlier session are cleared first. This
             // keeps stale answers from being delivered to the new session.
             SWNetApi.SWNet_ReleaseCallBack();
             SWNetApi.SWNet_DelDevCacheCount();
-            // If init fails, the method returns false but leaves the device open.
+            // If init fails, the device is closed and the method returns false.
             if (!SWNetApi.SWNet_InitCallBack())
             {
+                SWNetApi.SWNet_CloseDevice();
                 return false;
             }
 

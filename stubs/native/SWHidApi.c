@@ -4,7 +4,6 @@
 #include "receiver.h"
 
 static receiver usb = { .input_variable = "SWHID_MESSAGES" };
-static int reading;
 
 void SWHid_DllInt(void) { }
 int SWHid_GetUsbCount(void) { return receiver_present(&usb); }
@@ -16,10 +15,10 @@ int SWHid_GetUsbInfo(uint16_t index, uint8_t *info)
     return 1;
 }
 int SWHid_OpenDevice(uint16_t index) { return index < SWHid_GetUsbCount() && receiver_open(&usb); }
-void SWHid_CloseDevice(void) { receiver_close(&usb); reading = 0; }
+void SWHid_CloseDevice(void) { receiver_close(&usb); usb.reading = 0; }
 int SWHid_RebootDevice(void) { return usb.open; }
-int SWHid_StartRead(void) { return reading = usb.open; }
-int SWHid_StopRead(void) { reading = 0; return usb.open; }
+int SWHid_StartRead(void) { return usb.reading = usb.open; }
+int SWHid_StopRead(void) { usb.reading = 0; return usb.open; }
 int SWHid_GetDeviceSystemInfo(uint8_t *info) { return receiver_system_info(&usb, info); }
 int SWHid_ReadDeviceParam(uint8_t *type, uint8_t *params, uint8_t length) { return receiver_read_params(&usb, 0, type, params, length); }
 int SWHid_SetDeviceParam(uint8_t type, const uint8_t *params, uint8_t length) { return receiver_set_params(&usb, 0, type, params, length); }

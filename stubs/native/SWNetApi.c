@@ -1,12 +1,12 @@
 /* Device stand-in for SWNetApi.dll, the network receiver. It opens no socket: the address and
  * port are only kept. Its messages come from the file named by SWNET_MESSAGES (see receiver.h);
- * with no such file the receiver cannot be reached and SWNet_OpenDevice fails. */
+ * with no such file the receiver cannot be reached and SWNet_OpenDevice fails. Packets arrive only
+ * after SWNet_StartRead. */
 #include "receiver.h"
 
-static receiver net = { .input_variable = "SWNET_MESSAGES" };
+static receiver net = { .input_variable = "SWNET_MESSAGES", .needs_start_read = 1 };
 static char address[64];
 static uint16_t port;
-static int reading;
 
 int SWNet_OpenDevice(const char *ip_address, uint16_t ip_port)
 {
@@ -14,10 +14,10 @@ int SWNet_OpenDevice(const char *ip_address, uint16_t ip_port)
     port = ip_port;
     return receiver_open(&net);
 }
-void SWNet_CloseDevice(void) { receiver_close(&net); reading = 0; }
+void SWNet_CloseDevice(void) { receiver_close(&net); net.reading = 0; }
 int SWNet_RebootDevice(void) { return net.open; }
-int SWNet_StartRead(void) { return reading = net.open; }
-int SWNet_StopRead(void) { reading = 0; return net.open; }
+int SWNet_StartRead(void) { return net.reading = net.open; }
+int SWNet_StopRead(void) { net.reading = 0; return net.open; }
 int SWNet_GetDeviceSystemInfo(uint8_t *info) { return receiver_system_info(&net, info); }
 int SWNet_ReadDeviceParam(uint8_t *type, uint8_t *params, uint8_t length) { return receiver_read_params(&net, 0, type, params, length); }
 int SWNet_SetDeviceParam(uint8_t type, const uint8_t *params, uint8_t length) { return receiver_set_params(&net, 0, type, params, length); }

@@ -2,7 +2,8 @@
  * (SWNetApi.dll) share. A receiver is present while the text file named by its environment
  * variable can be read. Once its receive thread runs, the file's messages are handed to the
  * registered callback, one a line: "<delay in ms> <msg> <param1> <json>". A message that arrives
- * while no callback is registered is kept in the device cache. */
+ * while no callback is registered is kept in the device cache. A receiver that needs its start-read
+ * command drops the packets (msg 2) that arrive before it. */
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -15,7 +16,8 @@ typedef void (*receiver_callback)(int32_t msg, int32_t param1, const char *json)
 
 typedef struct {
     const char *input_variable;
-    volatile int open, generation;
+    volatile int open, generation, reading;
+    int needs_start_read;
     receiver_callback volatile callback;
     uint8_t params[2][256], params_type[2], clock[6], white_list[256][4];
     uint16_t white_count;
@@ -150,6 +152,8 @@ static void *receiver_run(void *argument)
         usleep(delay * 1000);
         if (run.generation != r->generation)
             break;
+        if (msg == 2 && r->needs_start_read && !r->reading)
+            continue;
         receiver_callback callback = r->callback;
         if (callback)
             callback(msg, param1, line + offset);

@@ -74,8 +74,10 @@ public class ReceiverTests
     [Fact]
     public void SWNetSessionFlagsADroppedLink()
     {
-        Feed("SWNET_MESSAGES", "300 2 0 " + Answer("10", "C"), "200 1 0 ");
+        Feed("SWNET_MESSAGES", "300 2 0 " + Answer("10", "C"), "1000 1 0 ");
+        SWNet.boolbreak = true;
         Assert.True(SWNet.OpenDevice());
+        Assert.True(WaitFor(() => !SWNet.boolbreak, 1000));
         Assert.True(WaitFor(() => SWNet.boolbreak));
     }
 }
