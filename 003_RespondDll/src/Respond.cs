@@ -13,6 +13,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Media;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -162,12 +163,12 @@ namespace RespondDll
         }
 
         /// <summary>
-        /// The finalizer passes true, so it also sends device commands and releases managed
-        /// objects.
+        /// The finalizer passes false: the ports, device and audio objects it would touch may
+        /// already be finalized, so only Dispose releases them.
         /// </summary>
         ~Respond()
         {
-            Dispose(true);
+            Dispose(false);
         }
         private string qdqstyle = "";
         private string boolclosechannel = ""; 
@@ -235,17 +236,22 @@ namespace RespondDll
                         comPort.Read(dataBuffer, 0, bytesCount);
 
                         // Bytes 2-3 of the frame are the team code and byte 2 alone the 1-based
-                        // team index; a frame shorter than 4 bytes or with a non-digit at byte 2
-                        // throws inside the event handler.
+                        // team index; a read shorter than 4 bytes is ignored, and a non-digit at
+                        // byte 2 gives index 0.
+                        if (dataBuffer.Length < 4)
+                        {
+                            return;
+                        }
                         var bh = Encoding.ASCII.GetString(dataBuffer, 2, 2);
-                        int index = int.Parse(Encoding.ASCII.GetString(dataBuffer, 2, 1));
+                        int index;
+                        int.TryParse(Encoding.ASCII.GetString(dataBuffer, 2, 1), out index);
 
                         var old_team = list_dbd.Find(s => s.str_bianhao.Contains(bh));
                         if (old_team == null)
                         {
                             // When no team code matches, the index falls back to the team's
-                            // position in list_dbd; an index of 0 gives -1 and throws.
-                            if (index - 1 < list_dbd.Count)
+                            // position in list_dbd; an index of 0 matches no team.
+                            if (index > 0 && index - 1 < list_dbd.Count)
                             {
                                 old_team = list_dbd[index - 1];
                             }
@@ -497,13 +503,12 @@ namespace RespondDll
                     ct_ts.Str_name += strtip;
                 }
             }
-            // Only the SW_HID path writes to the database here; for other responder types this
-            // method only updates the team and the label.
+            // This method serves the terminal responder (HID), whose results are written here.
             if (!boolinsertdata)
             {
                 return;
             }
-            if (respondertype == ResponderType.SW_HID)
+            if (respondertype == ResponderType.HID)
             {
                 MyMc.getsqlcom("insert into 抢答数据 (respondid,userid,SpanTime,State,RespondTime) values (?,?,?,?,?)",
                     RespondNum,
@@ -629,7 +634,10 @@ namespace RespondDll
                         {
                             serialPort?.Open();
                         }
-                        openStatus = SWApi.BaseState.有线抢答器打开端口成功;
+                        if (openStatus != SWApi.BaseState.有线抢答器打开端口时失败)
+                        {
+                            openStatus = SWApi.BaseState.有线抢答器打开端口成功;
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -637,8 +645,8 @@ namespace RespondDll
                         serialPort.Dispose();
                         // 串口打开失败
                         LogHelper.AppendLog(ex.Message);
-                        // One failing port sets the status to fail, but a later port that opens
-                        // will overwrite it with success; the status reflects the last port tried.
+                        // One failing port sets the status to fail, and a later port that opens
+                        // leaves it so.
                         openStatus = SWApi.BaseState.有线抢答器打开端口时失败;
                     }
                 }
@@ -733,6 +741,17 @@ namespace RespondDll
         public void StopRespond()
         {
             boolstart = false;
+            // A countdown still running is ended and the question shown again, and later presses
+            // are no longer taken.
+            if (timer.Enabled && ct_timu != null)
+            {
+                ct_timu.lab.ForeColor = ct_timucolor;
+                ct_timu.lab.TextAlign = ct_timualign;
+                ct_timu.lab.Font = ct_timufont;
+                ct_timu.Str_name = strtimu;
+            }
+            timer.Enabled = false;
+            bool_startrespond = false;
             if (respondertype == ResponderType.HID)
             {
                 usbRace.send("取消倒计时");
@@ -856,7 +875,10 @@ namespace RespondDll
                         "抢答犯规",
                            DateTime.Now.ToString()));
                     }
-                    MyMc.getsqlcom(list_sqlstr);
+                    if (boolinsertdata)
+                    {
+                        MyMc.getsqlcom(list_sqlstr);
+                    }
                 }
                 // The reference time is reset here so that success times measured in
                 // InsertRespondData count from the opening of responding, not from the round
@@ -932,7 +954,8 @@ namespace RespondDll
             // winner's clip appended last.
             list_fangui = list_fangui.OrderBy(e => e.ts).ToList();
             string playpath = "";
-            foreach (TeamInfo temp in list_fangui)
+            // Teams with no 犯规音频 are left out.
+            foreach (TeamInfo temp in list_fangui.Where(t => t.AudioFanguiStream != null))
             {
                 playpath = path + temp.Id.ToString() + temp.Str_Name + ".wav";
                 // Audio files are cached by team Id and name; an existing file is reused even if
@@ -941,7 +964,6 @@ namespace RespondDll
                 {
                     using (FileStream fileStream = new FileStream(playpath, FileMode.Create, FileAccess.Write))
                     {
-                        // A team with no 犯规音频 has a null stream here, which throws.
                         temp.AudioFanguiStream.WriteTo(fileStream);
                     }
                 }
@@ -954,14 +976,18 @@ namespace RespondDll
                 Directory.CreateDirectory(path);
             }
             playpath = path + info.Id.ToString() + info.Str_Name + "成功.wav";
-            if (!File.Exists(playpath))
+            // A winner with no 音频 has no clip.
+            if (info.AudioStream != null && !File.Exists(playpath))
             {
                 using (FileStream fileStream = new FileStream(playpath, FileMode.Create, FileAccess.Write))
                 {
                     info.AudioStream.WriteTo(fileStream);
                 }
             }
-            list_music.Add(new AudioModel(playpath, Guid.NewGuid().ToString()));
+            if (File.Exists(playpath))
+            {
+                list_music.Add(new AudioModel(playpath, Guid.NewGuid().ToString()));
+            }
             AudioPlay audioPlay = new AudioPlay(list_music);
             // Each clip end advances the player to the next clip in list_music.
             audioPlay.EventAudioPlayEnd += new PlayEnd(() =>
@@ -1058,6 +1084,11 @@ namespace RespondDll
             }
         }
 
+        /// <summary>
+        /// Presses from several ports arrive on separate threads; they are taken one at a time, so
+        /// only the first can win.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void RespondSuccess(TeamInfo info1)
         {
             //开始抢答

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using HidApiClass;
 using RespondDll;
@@ -52,6 +54,60 @@ public class RespondTests
             Assert.InRange(Convert.ToDouble(rows[1]["SpanTime"]), 0, 2);
             Assert.Equal("抢答无效", rows[3]["State"]);
             respond.StopRespond();
+        }
+    }
+
+    [Fact]
+    public void RoundWithoutDataAnnouncesFoulsThatHaveNoSound()
+    {
+        // 绿队 has no sounds; it fouls and 红队 wins, with full announcements on and no rows to be written.
+        Feed("SWHID_MESSAGES", "1000 2 0 " + Buzz("0D"), "4500 2 0 " + Buzz("0B"));
+        string clips = Path.Combine(Application.StartupPath, "音频");
+        if (Directory.Exists(clips))
+        {
+            Directory.Delete(clips, true);
+        }
+        using (var round = new Round("[系统设置]\n抢答通道关闭时机=不关闭\n[抢答环节第一轮系统设置]\n语音播报=true\n"))
+        using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.犯规有语音), false, ResponderType.SW_HID))
+        {
+            respond.StartRespond("第五题");
+            Assert.True(WaitFor(() => round.Tip.Str_name.Contains("成功"), 8000));
+            Assert.True(WaitFor(() => File.Exists(Path.Combine(clips, "1红队成功.wav"))));
+            Assert.Equal("绿队抢答犯规!\n红队抢答成功!", round.Tip.Str_name);
+            Assert.Equal(0, round.Rows(respond.RespondNum).Rows.Count);
+        }
+    }
+
+    [Fact]
+    public void StoppedRoundEndsItsCountdownAndTakesNoPresses()
+    {
+        Feed("SWHID_MESSAGES", "1000 2 0 " + Buzz("0C"));
+        using (var round = new Round())
+        using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.犯规有语音), ResponderType.SW_HID))
+        {
+            respond.StartRespond("第六题");
+            WaitFor(() => false, 400);
+            respond.StopRespond();
+            WaitFor(() => false, 1500);
+            Assert.Equal("第六题", round.Question.Str_name);
+            Assert.Equal("", round.Tip.Str_name);
+            Assert.Equal(0, round.Rows(respond.RespondNum).Rows.Count);
+        }
+    }
+
+    [Fact]
+    public void TwoPressesAtOnceGiveOneWinner()
+    {
+        Feed("SWHID_MESSAGES");
+        using (var round = new Round())
+        using (var respond = new Respond(round.Question, round.Tip, Round.Settings(RespondType.普通), ResponderType.SW_HID))
+        {
+            respond.StartRespond("第七题");
+            var together = new Barrier(2);
+            var presses = respond.list_dbd.Take(2).Select(team => new Thread(() => { together.SignalAndWait(); respond.RespondSuccess(team); })).ToList();
+            presses.ForEach(press => press.Start());
+            Assert.True(WaitFor(() => presses.All(press => !press.IsAlive)));
+            Assert.Single(round.Rows(respond.RespondNum).Select("State = '抢答成功'"));
         }
     }
 

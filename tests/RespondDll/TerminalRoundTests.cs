@@ -27,6 +27,7 @@ public class TerminalRoundTests
             Assert.Equal("蓝队抢答犯规!\n红队抢答成功!", round.Tip.Str_name);
             Assert.Equal(-1.8, respond.list_dbd[1].ts, 3);
             Assert.Equal(2.5, respond.list_dbd[0].ts, 3);
+            Assert.Equal(2, round.Rows(respond.RespondNum).Select("State in ('抢答犯规', '抢答成功')").Length);
             respond.Dispose();
             Assert.True(WaitFor(() => device.Commands.Count == 6));
         }
