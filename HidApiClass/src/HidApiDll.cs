@@ -307,7 +307,7 @@ namespace HidApiClass
         [DllImport(DllPath, CallingConvention = CallingConvention.Cdecl)]
         static extern void SetKeyEventCallBack(KeyEventCallbackDelegate KeyEventCallback);
         [DllImport(DllPath, CallingConvention = CallingConvention.Cdecl)]
-        static extern void SetLogEventCallBack(LogEventCallbackDelegate VoteEventCallback);
+        static extern void SetLogEventCallBack(LogEventCallbackDelegate LogEventCallback);
         #endregion
 
 

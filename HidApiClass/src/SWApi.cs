@@ -66,8 +66,7 @@ namespace HidApiClass
         {
             set
             {//值为0答题器模式
-                // 0 is 答题器数据.
-                if (value==0 && deviceType == DeviceType.sw_usb)
+                if (value==DataType.答题器数据 && deviceType == DeviceType.sw_usb)
                 {
                     call_delegatehid = new SWHidApi.CallbackDelegate(GetAnswerData);
                 }
@@ -75,7 +74,7 @@ namespace HidApiClass
                 {
                     call_delegatehid = new SWHidApi.CallbackDelegate(GetRespondData);
                 }
-                if (value==0 && deviceType == DeviceType.sw_tcp)
+                if (value==DataType.答题器数据 && deviceType == DeviceType.sw_tcp)
                 {
                     call_delegatenet = new SWNetApi.CallbackDelegate(GetAnswerData);
                 }
@@ -221,9 +220,8 @@ namespace HidApiClass
                 //TCP
                 if (deviceType == DeviceType.sw_tcp)
                 {
-                    // The address and port are fixed here. The port text converts to the UInt16
-                    // value 60000.
-                    if (SWNetApi.SWNet_OpenDevice("192.168.1.250",Convert.ToUInt16("60000")))
+                    // The address and port are fixed here.
+                    if (SWNetApi.SWNet_OpenDevice("192.168.1.250",60000))
                     {
           
                         if (!SWNetApi.SWNet_GetDeviceSystemInfo(systeminfo))

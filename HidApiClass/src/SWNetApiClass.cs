@@ -48,7 +48,7 @@ namespace HidApiClass
             // discarded afterwards.
             byte[] pucSystemInfo = new Byte[256];
             // The port is 60000, which matches the driver's documented default.
-            UInt16 port = Convert.ToUInt16("60000");
+            UInt16 port = 60000;
             if (SWNetApi.SWNet_OpenDevice("192.168.1.250", port))
             {
                 // A successful open is not trusted on its own. If the follow-up info query fails,
