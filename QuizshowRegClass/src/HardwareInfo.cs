@@ -213,7 +213,7 @@ namespace QuizshowRegClass
                 string strID = null;
                 foreach (ManagementObject mo in moc)
                 {
-                    strID = ((ManagementObject)mo).Properties["SerialNumber"].Value.ToString();
+                    strID = mo.Properties["SerialNumber"].Value.ToString();
                     break;
                 }
                 return strID.Trim();
@@ -263,7 +263,6 @@ namespace QuizshowRegClass
         {
             try
             {
-                ManagementClass mClass = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 ManagementObject mObject = new ManagementObject("win32_logicaldisk.deviceid=\"C:\"");
                 mObject.Get();
                 return mObject.GetPropertyValue("VolumeSerialNumber").ToString();

@@ -80,8 +80,7 @@ namespace QuizshowRegClass
 
             //------------开启查询线程
             myThread = new Thread(new ParameterizedThreadStart(WepayLoopQuery));
-            object o = data.GetValue("out_trade_no");
-            myThread.Start(o);
+            myThread.Start(data.GetValue("out_trade_no"));
         }
 
 
@@ -201,13 +200,11 @@ namespace QuizshowRegClass
             qrCodeEncoder.QRCodeScale = 3;
             qrCodeEncoder.QRCodeVersion = 8;
                      
-            Bitmap map = qrCodeEncoder.Encode(url, Encoding.UTF8);
-            image = map;
+            image = qrCodeEncoder.Encode(url, Encoding.UTF8);
 
             ////开启查询线程
             myThread = new Thread(new ParameterizedThreadStart(AlipayLoopQuery));
-            object Obj = precreateResult.response.OutTradeNo;
-            myThread.Start(Obj);
+            myThread.Start(precreateResult.response.OutTradeNo);
         }
 
 
