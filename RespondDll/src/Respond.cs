@@ -108,11 +108,11 @@ namespace RespondDll
         /// The guard makes cleanup run only once, but the public Dispose closes the serial ports a
         /// second time after this call.
         /// </summary>
-        protected void Dispose(bool diposing)
+        protected void Dispose(bool disposing)
         {
             if (!IsDisposed)
             {
-                if (diposing)
+                if (disposing)
                 {
                     if (respondertype == ResponderType.HID)
                     {
@@ -927,7 +927,6 @@ namespace RespondDll
             TimeSpan ts = timeSpan.Subtract(new TimeSpan(DateTime.Now.Ticks)).Duration();
             double ts1 = Math.Round(ts.TotalMilliseconds / 1000, 3);
             info.ts = ts1;
-            string ddd = DateTime.Now.ToString();
 
             if (respondertype == ResponderType.SW_HID || respondertype == ResponderType.无线)
             {
@@ -936,7 +935,7 @@ namespace RespondDll
                      info.Id,
                     ts1,
                   state.ToString(),
-                     ddd);
+                     DateTime.Now.ToString());
             }
         }
 
@@ -1000,7 +999,7 @@ namespace RespondDll
 
 
         #region 犯规有语音
-        public void ResultSuccess(TeamInfo info1)
+        public void ResultSuccess(TeamInfo info)
         {
             // When InterInfo is set, that team is recorded as the winner in place of the team that
             // actually pressed, which is recorded as invalid; InterInfo is cleared so this applies
@@ -1008,15 +1007,15 @@ namespace RespondDll
             if (InterInfo != null)
             {
                 InsertRespondData(InterInfo, RespondState.抢答成功, ct_ts, boolinsertdata);
-                InsertRespondData(info1, RespondState.抢答无效, null, boolinsertdata);
-                info1 = InterInfo;
+                InsertRespondData(info, RespondState.抢答无效, null, boolinsertdata);
+                info = InterInfo;
                 InterInfo = null;
             }
             else
             {
-                InsertRespondData(info1, RespondState.抢答成功, ct_ts, boolinsertdata);
+                InsertRespondData(info, RespondState.抢答成功, ct_ts, boolinsertdata);
             }
-            respondid = info1.xuhao;
+            respondid = info.xuhao;
             // In 雷达 mode the round stays open after a success, so more than one team can be
             // recorded; all other modes close it at the first success.
             if (respondtype != RespondType.雷达)
@@ -1029,15 +1028,15 @@ namespace RespondDll
             {
                 ct_ts.Invoke(new Action(() =>
                 {
-                    PlayAllMusic(list_dbd.FindAll(s => s.respondState == RespondState.抢答犯规), info1);
+                    PlayAllMusic(list_dbd.FindAll(s => s.respondState == RespondState.抢答犯规), info);
 
                 }));
             }
             else
             {
-                if (info1.AudioStream != null)
+                if (info.AudioStream != null)
                 {
-                    DealMusic.PlayMusic(info1.AudioStream);
+                    DealMusic.PlayMusic(info.AudioStream);
                 }
             }
             if (bool_respondtime)
@@ -1049,9 +1048,9 @@ namespace RespondDll
             }
         }
 
-        public void ResultFaild(TeamInfo info1)
+        public void ResultFaild(TeamInfo info)
         {
-            if (InterInfo != null && info1.Id == InterInfo.Id)
+            if (InterInfo != null && info.Id == InterInfo.Id)
             {
                 return;
             }
@@ -1059,8 +1058,8 @@ namespace RespondDll
             // AllowRespond later turns it into a negative offset from the moment responding
             // opened.
             TimeSpan ts = timeSpan.Subtract(new TimeSpan(DateTime.Now.Ticks)).Duration();
-            info1.ts = ts.TotalMilliseconds / 1000;
-            InsertRespondData(info1, RespondState.抢答犯规, ct_ts, boolinsertdata);
+            info.ts = ts.TotalMilliseconds / 1000;
+            InsertRespondData(info, RespondState.抢答犯规, ct_ts, boolinsertdata);
 
             //当第一个回答犯规时终止
             if (respondtype == RespondType.犯规有语音 && fangui_stop)
@@ -1077,9 +1076,9 @@ namespace RespondDll
                 }
                 timer.Enabled = false;
                 bool_startrespond = false;
-                if (info1.AudioFanguiStream != null)
+                if (info.AudioFanguiStream != null)
                 {
-                    DealMusic.PlayMusic(info1.AudioFanguiStream);
+                    DealMusic.PlayMusic(info.AudioFanguiStream);
                 }
             }
         }
@@ -1089,14 +1088,14 @@ namespace RespondDll
         /// only the first can win.
         /// </summary>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public void RespondSuccess(TeamInfo info1)
+        public void RespondSuccess(TeamInfo info)
         {
             //开始抢答
             if (bool_startrespond)
             {
                 // A team already marked as an early press is ignored for the rest of this round,
                 // so it cannot win after fouling.
-                if (list_dbd.Find(s => s.Id.Equals(info1.Id) && (s.respondState == RespondState.抢答犯规)) != null)
+                if (list_dbd.Find(s => s.Id.Equals(info.Id) && (s.respondState == RespondState.抢答犯规)) != null)
                 {
                     return;
                 }
@@ -1104,12 +1103,12 @@ namespace RespondDll
                 // AllowRespond stops the timer does a press count as a success.
                 if (timer.Enabled)
                 {
-                    ResultFaild(info1);
+                    ResultFaild(info);
 
                 }
                 else
                 {
-                    ResultSuccess(info1);
+                    ResultSuccess(info);
 
                 }
             }
@@ -1127,12 +1126,12 @@ namespace RespondDll
                         long userid;
                         // A team Id that does not parse as a number is skipped, because the query
                         // builds the userid into the SQL text as a number.
-                        if (long.TryParse(info1.Id, out userid))
+                        if (long.TryParse(info.Id, out userid))
                         {
                             MyMc.getnumsql("select count(*) from 抢答数据 where respondid=" + RespondNum + " and userid=" + userid, out num);
                             if (num < 1)
                             {
-                                InsertRespondData(info1, RespondState.抢答无效, boolinsertdata);
+                                InsertRespondData(info, RespondState.抢答无效, boolinsertdata);
                             }
                         }
                     }

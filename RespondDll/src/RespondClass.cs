@@ -12,17 +12,17 @@ namespace RespondDll
         /// of findstring up to three characters before the end, so items are expected to start with
         /// findstring and end in three extra characters.
         /// </summary>
-        public static bool FindComboboxItems(string findstring, ListBox cb, out string portname)
+        public static bool FindComboboxItems(string findstring, ListBox listBox, out string portname)
         {
 
-            for (int i = 0; i < cb.Items.Count; i++)
+            for (int i = 0; i < listBox.Items.Count; i++)
             {
-                if (cb.Items[i].ToString().Contains(findstring))
+                if (listBox.Items[i].ToString().Contains(findstring))
                 {
                     // With a 5-character findstring and a 12-character item, this takes 4
                     // characters starting at index 5. An item shorter than findstring plus three
                     // characters throws.
-                    portname = cb.Items[i].ToString().Substring(findstring.Length, cb.Items[i].ToString().Length - findstring.Length - 3);
+                    portname = listBox.Items[i].ToString().Substring(findstring.Length, listBox.Items[i].ToString().Length - findstring.Length - 3);
                     return true;
                 }
             }
@@ -33,14 +33,14 @@ namespace RespondDll
         /// <summary>
         /// Collects every match in list order, and returns false when none match.
         /// </summary>
-        public static bool AllFindComboboxItems(string findstring, ListBox cb, out List<string> portnames)
+        public static bool AllFindComboboxItems(string findstring, ListBox listBox, out List<string> portnames)
         {
             portnames = new List<string>();
-            for (int i = 0; i < cb.Items.Count; i++)
+            for (int i = 0; i < listBox.Items.Count; i++)
             {
-                if (cb.Items[i].ToString().Contains(findstring))
+                if (listBox.Items[i].ToString().Contains(findstring))
                 {
-                    portnames.Add(cb.Items[i].ToString().Substring(findstring.Length, cb.Items[i].ToString().Length - findstring.Length - 3));
+                    portnames.Add(listBox.Items[i].ToString().Substring(findstring.Length, listBox.Items[i].ToString().Length - findstring.Length - 3));
                 }
             }
             return portnames.Count > 0;
